@@ -1,0 +1,17 @@
+using UnityEngine;
+
+public class GameTutorial : MonoBehaviour
+{
+    public GameObject[] tutorialPoints;
+    int tutorialIndex;
+
+    private void Start()
+    {
+        tutorialPoints[tutorialIndex].SetActive(true);
+    }
+
+    public void LoadTutorialPoint() {
+        tutorialPoints[tutorialIndex].SetActive(true);
+    }
+
+}
