@@ -11,6 +11,7 @@ public class GameTutorial : MonoBehaviour
     }
 
     public void LoadTutorialPoint() {
+        tutorialIndex++;
         tutorialPoints[tutorialIndex].SetActive(true);
     }
 

@@ -110,8 +110,8 @@ public class OrderManager : MonoBehaviour
                     {
                         // Served buttons are matched to order entries by GameObject name. Each
                         // order entry was named after its sprite, so sprites and buttons must
-                        // share names.
-                        if (_item.name == orderHolder.transform.GetChild(i).name)
+                        // share names. An entry already ticked no longer matches.
+                        if (_item.name == orderHolder.transform.GetChild(i).name && !orderHolder.transform.GetChild(i).GetChild(0).gameObject.activeSelf)
                         {
                             orderHolder.transform.GetChild(i).GetChild(0).gameObject.SetActive(true);
 
@@ -125,8 +125,6 @@ public class OrderManager : MonoBehaviour
                             PlayerPrefs.SetInt("Item-" + int.Parse(_item.name.Replace("Item-", string.Empty)), remaining);
                             PlayerPrefs.Save();
 
-                            // Each tap that finds a match adds one, even if that entry was already
-                            // ticked, so a repeated item also counts toward completion.
                             addedItemsCount++;
 
                             if (UIHandler.Instance.machineHelpLoader.activeInHierarchy)
@@ -136,8 +134,7 @@ public class OrderManager : MonoBehaviour
                         }
                     }
 
-                    // The count is reset only in LoadNextCustomer. Until then, extra matches push
-                    // it past the child count and the next customer is not scheduled again.
+                    // The count is reset only in LoadNextCustomer.
                     if (addedItemsCount == orderHolder.transform.childCount)
                     {
                         Invoke("LoadNextCustomer", 1.5f);

@@ -29,6 +29,7 @@ public class TableManager : MonoBehaviour {
         // Set in Start, so other scripts must not use Instance before this object's first Start
         // has run.
         Instance = this;
+        SetupTables(PlayerPrefs.GetInt("AddedTablesCount", 1));
     }
 
     public void RemoveTables()

@@ -286,6 +286,7 @@ public class UIHandler : MonoBehaviour {
         OrderManager.Instance.ReceiveOrder(1);
         CustomerHandler.Instance.ShowCustomer();
         OrderMachineHandler.Instance.LoadMachineItems();
+        StartTimer();
     }
 
     /// <summary>
@@ -340,12 +341,12 @@ public class UIHandler : MonoBehaviour {
         PlayerPrefs.SetInt("Day" + currentDay + "Stars", dayStars);
         int prVale = PlayerPrefs.GetInt("PRValue", 0);
         prVale++;
-        // Unlocks the day after the selected one, so replaying an earlier day lowers the saved
+        // Unlocks the day after the selected one; replaying an earlier day never lowers the saved
         // unlock count.
         int totalUnlockedDays = PlayerPrefs.GetInt("SelectedDay");
         totalUnlockedDays++;
         PlayerPrefs.SetInt("PRValue", prVale);
-        PlayerPrefs.SetInt("TotalUnlockedDays", totalUnlockedDays);
+        PlayerPrefs.SetInt("TotalUnlockedDays", Mathf.Max(totalUnlockedDays, PlayerPrefs.GetInt("TotalUnlockedDays", 1)));
         PlayerPrefs.Save();
         ConsoliAds.Instance.ShowInterstitial(2);
     }
@@ -445,7 +446,7 @@ public class UIHandler : MonoBehaviour {
 
     public void CloseHelp()
     {
-
+        helpLoader.SetActive(false);
     }
     #endregion
 
