@@ -92,11 +92,16 @@ public class GameTests : IDisposable
         return Enumerable.Range(0, holder.childCount).Select(i => holder.GetChild(i).name).ToArray();
     }
 
-    static void Serve()
+    /// <summary>Serves each customer's whole order, then waits for the next customer.</summary>
+    static void ServeDay(int customers)
     {
-        foreach (string item in Order())
+        for (int i = 0; i < customers; i++)
         {
-            Do("click Canvas/Dashboard/Machine/" + item);
+            foreach (string item in Order())
+            {
+                Do("click Canvas/Dashboard/Machine/" + item);
+            }
+            Do("wait 3");
         }
     }
 
@@ -242,11 +247,7 @@ public class GameTests : IDisposable
     {
         Play(1, 2);
         StartDay();
-        for (int i = 0; i < 3; i++)
-        {
-            Serve();
-            Do("wait 3");
-        }
+        ServeDay(3);
         Assert.True(Active("Canvas/CompletedDialog"));
         Assert.Equal("430", Text("Canvas/CompletedDialog/Previous"));
         Assert.Equal("15", Text("Canvas/CompletedDialog/Bonus"));
@@ -258,11 +259,7 @@ public class GameTests : IDisposable
         PlayerPrefs.SetInt("TotalUnlockedDays", 3);
         Do("click Canvas/CompletedDialog/Replay");
         StartDay();
-        for (int i = 0; i < 3; i++)
-        {
-            Serve();
-            Do("wait 3");
-        }
+        ServeDay(3);
         Assert.True(Active("Canvas/CompletedDialog"));
         Assert.Equal(3, PlayerPrefs.GetInt("TotalUnlockedDays"));
     }
