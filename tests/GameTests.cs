@@ -245,7 +245,8 @@ public class GameTests : IDisposable
     [Fact]
     public void ServingTheTargetCompletesTheDayAndUnlocksTheNext()
     {
-        Play(1, 2);
+        // Two days of three one-item orders: enough stock for the same item six times.
+        Play(1, 2, 6);
         StartDay();
         ServeDay(3);
         Assert.True(Active("Canvas/CompletedDialog"));
