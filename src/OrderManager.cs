@@ -57,17 +57,16 @@ public class OrderManager : MonoBehaviour
         // unlocked count, so 3 unlocked gives a minimum of 2.
         leastOrderItems = tempItems >= 6 ? 5 : tempItems - 1;
 
-        // The int overload of Random.Range excludes the max. With 6 or more unlocked the order is
-        // always 5 items. With 3 unlocked it is always 2. With 1 unlocked, min and max are 0 and
-        // 1, giving an empty order.
-        orderLimit = Random.Range(leastOrderItems, tempItems >= 6 ? 6 : tempItems);
+        // The int overload of Random.Range excludes the max, so 1 is added. With 6 or more unlocked
+        // the order is 5 or 6 items. With 3 unlocked it is 2 or 3.
+        orderLimit = Random.Range(leastOrderItems, (tempItems >= 6 ? 6 : tempItems) + 1);
 
         List<Sprite> tempOrder = new List<Sprite>();
 
         for (int i = 0; i < orderLimit; i++)
         {
             // Each picked sprite is removed from the pool, so an order never repeats an item.
-            // orderLimit is always below the unlocked count, so the pool never runs out.
+            // orderLimit never exceeds the unlocked count, so the pool never runs out.
             int randomIndex = Random.Range(0, currentLevelItems.Count);
 
             tempOrder.Insert(i, currentLevelItems[randomIndex]);
@@ -134,8 +133,9 @@ public class OrderManager : MonoBehaviour
                         }
                     }
 
-                    // The count is reset only in LoadNextCustomer.
-                    if (addedItemsCount == orderHolder.transform.childCount)
+                    // The count is reset only in LoadNextCustomer, so a tap while it is pending
+                    // does not schedule it again.
+                    if (addedItemsCount == orderHolder.transform.childCount && !IsInvoking("LoadNextCustomer"))
                     {
                         Invoke("LoadNextCustomer", 1.5f);
                     }

@@ -427,6 +427,11 @@ namespace UnityEngine
             Engine.timers.RemoveAll(t => t.owner == this && t.method == methodName);
         }
 
+        public bool IsInvoking(string methodName)
+        {
+            return Engine.timers.Exists(t => t.owner == this && t.method == methodName);
+        }
+
         public void StartCoroutine(IEnumerator routine)
         {
             Engine.Step(new Engine.Timer { owner = this, routine = routine });

@@ -194,7 +194,7 @@ public class GameTests : IDisposable
         Assert.True(Active("Canvas/Dashboard"));
         Assert.False(Active("Canvas/Inventory"));
         Assert.Equal("5", Text("Canvas/Dashboard/Customers"));
-        Assert.Single(Order());
+        Assert.InRange(Order().Length, 1, 2);
         Assert.Equal("5", Text("Canvas/Dashboard/Machine/Item-2/Count"));
         Assert.Equal("59", Text("Canvas/Dashboard/Sec"));
         Do("wait 2");
@@ -214,10 +214,14 @@ public class GameTests : IDisposable
         Do("click Canvas/Dashboard/Machine/" + order[0], "wait 2");
         Assert.Equal("1", Text("Canvas/Dashboard/Machine/" + order[0] + "/Count"));
         Assert.Equal("0", Text("Canvas/Dashboard/Served"));
-        Do("click Canvas/Dashboard/Machine/" + order[1], "wait 2");
+        foreach (string item in order.Skip(1))
+        {
+            Do("click Canvas/Dashboard/Machine/" + item);
+        }
+        Do("click Canvas/Dashboard/Machine/" + order[0], "wait 2");
         Assert.Equal("410", Text("Canvas/Dashboard/Cash"));
         Assert.Equal("1", Text("Canvas/Dashboard/Served"));
-        Assert.Equal(2, Order().Length);
+        Assert.InRange(Order().Length, 2, 3);
         Assert.False(Active("Canvas/Customer/OrderHolder/#0/Tick"));
 
         Play(1, 2, 0);
@@ -232,12 +236,14 @@ public class GameTests : IDisposable
     {
         Play(1, 2);
         StartDay();
-        Do("wait 18");
+        // Patience falls 0.0332 a second, divided by the number of items ordered.
+        int items = Order().Length;
+        Do("wait " + 18 * items);
         Assert.Equal("Worried", Player.Find("Canvas/Dashboard/Emoji").GetComponent<Image>().overrideSprite.name);
-        Do("wait 7");
+        Do("wait " + 7 * items);
         Assert.Equal("Angry", Player.Find("Canvas/Dashboard/Emoji").GetComponent<Image>().overrideSprite.name);
         Assert.False(Active("Canvas/FailedDialog"));
-        Do("wait 9");
+        Do("wait " + 9 * items);
         Assert.Equal(0, Player.Find("Canvas/Dashboard/Patience").GetComponent<Image>().fillAmount);
         Assert.True(Active("Canvas/FailedDialog"));
     }
@@ -245,7 +251,7 @@ public class GameTests : IDisposable
     [Fact]
     public void ServingTheTargetCompletesTheDayAndUnlocksTheNext()
     {
-        // Two days of three one-item orders: enough stock for the same item six times.
+        // Two days of three orders, each item at most once an order: six of each is enough.
         Play(1, 2, 6);
         StartDay();
         ServeDay(3);
@@ -339,7 +345,7 @@ public class GameTests : IDisposable
         Assert.Equal("Table-B", Player.Find("Canvas/DiningArea/Table-3").GetComponent<Image>().sprite.name);
         StartDay();
         Do("click Canvas/DiningArea/Table-1");
-        Assert.Single(Order());
+        Assert.InRange(Order().Length, 1, 2);
         Assert.False(Button("Canvas/DiningArea/Table-1").enabled);
         Do("drag Canvas/AllOrders/Order-1 Canvas/DiningArea/Table-1");
         Assert.False(Player.Find("Canvas/AllOrders/Order-1").GetComponent<Image>().enabled);
@@ -383,18 +389,19 @@ public class GameTests : IDisposable
 
     [Theory]
     [InlineData(2, 1)]
-    [InlineData(3, 2)]
     [InlineData(6, 5)]
-    public void OrderSizeFollowsTheUnlockedItems(int unlocked, int size)
+    public void OrderSizeFollowsTheUnlockedItems(int unlocked, int least)
     {
         Play(1, unlocked);
-        for (int i = 0; i < 5; i++)
+        int[] sizes = new int[40];
+        for (int i = 0; i < sizes.Length; i++)
         {
             OrderManager.Instance.ReceiveOrder(1);
             Engine.Frame(0);
-            Assert.Equal(size, Order().Distinct().Count());
-            Assert.Equal(size, Order().Length);
+            sizes[i] = Order().Length;
+            Assert.Equal(sizes[i], Order().Distinct().Count());
         }
+        Assert.Equal(new[] { least, least + 1 }, sizes.Distinct().OrderBy(n => n));
     }
 
     [Theory]

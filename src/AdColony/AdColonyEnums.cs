@@ -57,11 +57,7 @@ namespace AdColony {
         None = 0,
         Badge = 1,
         Sound = 2,
-        /// <summary>
-        /// Alert is 3, the same bits as Badge | Sound, so HasFlag(Alert) is true for any value
-        /// holding both of those.
-        /// </summary>
-        Alert = 3,
+        Alert = 4,
     }
 
     /// <summary>
