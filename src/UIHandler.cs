@@ -151,13 +151,13 @@ public class UIHandler : MonoBehaviour {
         // text.
         string item = button.transform.parent.GetChild(8).GetComponent<Button>().name;
         Text priceText = button.transform.parent.GetChild(5).GetComponent<Text>();
-        int playerPooling= PlayerPrefs.GetInt("PRValue", 0);
+        int prValue= PlayerPrefs.GetInt("PRValue", 0);
         // The price stays in 1..6 + PRValue. For example, with PRValue 2 the maximum is 8. Going
         // past the maximum offers the PR dialog.
-        int maxPoolCapacity = 6 + playerPooling;
+        int maxPrice = 6 + prValue;
         if (button.name == "Up")
         {
-            if (int.Parse(priceText.text) < maxPoolCapacity)
+            if (int.Parse(priceText.text) < maxPrice)
             {
                 int displayPrice = int.Parse(priceText.text) + 1;
                 priceText.text = displayPrice.ToString();
@@ -328,9 +328,9 @@ public class UIHandler : MonoBehaviour {
         int pCash = PlayerPrefs.GetInt("TotalCash");
         previousCash.text = pCash.ToString();
         // The bonus is 5 per target customer. For example, 5 customers give 25.
-        int j = 5 * int.Parse(dashboardTotalCustomersText.text);
-        bonus.text = j.ToString();
-        int totalCashVal = pCash + j;
+        int bonusCash = 5 * int.Parse(dashboardTotalCustomersText.text);
+        bonus.text = bonusCash.ToString();
+        int totalCashVal = pCash + bonusCash;
         totalCash.text = totalCashVal.ToString();
         PlayerPrefs.SetInt("TotalCash", totalCashVal);
         for (int i = 0; i < dayStars; i++)
@@ -339,13 +339,13 @@ public class UIHandler : MonoBehaviour {
         }
         int currentDay = PlayerPrefs.GetInt("SelectedDay");
         PlayerPrefs.SetInt("Day" + currentDay + "Stars", dayStars);
-        int prVale = PlayerPrefs.GetInt("PRValue", 0);
-        prVale++;
+        int prValue = PlayerPrefs.GetInt("PRValue", 0);
+        prValue++;
         // Unlocks the day after the selected one; replaying an earlier day never lowers the saved
         // unlock count.
         int totalUnlockedDays = PlayerPrefs.GetInt("SelectedDay");
         totalUnlockedDays++;
-        PlayerPrefs.SetInt("PRValue", prVale);
+        PlayerPrefs.SetInt("PRValue", prValue);
         PlayerPrefs.SetInt("TotalUnlockedDays", Mathf.Max(totalUnlockedDays, PlayerPrefs.GetInt("TotalUnlockedDays", 1)));
         PlayerPrefs.Save();
         ConsoliAds.Instance.ShowInterstitial(2);
@@ -379,13 +379,13 @@ public class UIHandler : MonoBehaviour {
         int currentDay = PlayerPrefs.GetInt("SelectedDay");
         currentDay++;
         PlayerPrefs.SetInt("SelectedDay", currentDay);
-        int rd=PlayerPrefs.GetInt("ShowRateUS");
-        int rc = PlayerPrefs.GetInt("RateUSCount");
-        Debug.Log("rateDialogStatus-" + rd + " rateDialogCount-" + rc);
+        int rateDialogStatus=PlayerPrefs.GetInt("ShowRateUS");
+        int rateDialogCount = PlayerPrefs.GetInt("RateUSCount");
+        Debug.Log("rateDialogStatus-" + rateDialogStatus + " rateDialogCount-" + rateDialogCount);
         // The prompt appears only while ShowRateUS is 0 and the counter is 0. The counter cycles
         // 0, 1, 2, so the prompt is asked every third Next. While it shows, RateUsMenu loads the
         // scene.
-        if (rd == 0 && rc == 0)
+        if (rateDialogStatus == 0 && rateDialogCount == 0)
         {
             rateUsDialog.SetActive(true);
         }
@@ -393,15 +393,15 @@ public class UIHandler : MonoBehaviour {
         {
             SceneManager.LoadScene("GamePlay");
         }
-        if (rc==2)
+        if (rateDialogCount==2)
         {
-            rc = 0;
+            rateDialogCount = 0;
         }
         else
         {
-            rc++;
+            rateDialogCount++;
         }
-        PlayerPrefs.SetInt("RateUSCount", rc);
+        PlayerPrefs.SetInt("RateUSCount", rateDialogCount);
         PlayerPrefs.Save();
     }
 
@@ -420,8 +420,7 @@ public class UIHandler : MonoBehaviour {
     public void CashReceivedByIAP(int cash)
     {
         int totalCash = PlayerPrefs.GetInt("TotalCash");
-        int iapcash = cash;
-        totalCash = totalCash + iapcash;
+        totalCash = totalCash + cash;
         PlayerPrefs.SetInt("TotalCash", totalCash);
         PlayerPrefs.Save();
         UpdateCashUI(totalCash);
