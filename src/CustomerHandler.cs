@@ -76,14 +76,14 @@ public class CustomerHandler : MonoBehaviour
             Invoke("ShowCustomer", 1.5f);
         }
         else {
-            float temp = 0;
+            float totalPatence = 0;
             for (int i = 0; i < customersPatence.Count; i++)
             {
-                temp += customersPatence[i];
+                totalPatence += customersPatence[i];
             }
-            var avg = temp / customersCount;
-            int num = avg > 0.65f ? 3 : avg > 0.5f && avg < 0.65f ? 2 : 1;
-            UIHandler.Instance.dayStars = (num);
+            var avg = totalPatence / customersCount;
+            int stars = avg > 0.65f ? 3 : avg > 0.5f && avg < 0.65f ? 2 : 1;
+            UIHandler.Instance.dayStars = stars;
         }
     }
 

@@ -23,16 +23,15 @@ public class DragHandler : MonoBehaviour , IBeginDragHandler, IEndDragHandler, I
 
     private void OnCollisionEnter2D(Collision2D coll)
     {
-        GameObject obj1 = this.gameObject;
-        GameObject obj2 = coll.gameObject;
-        int obj1_num = int.Parse(obj1.name.Replace("Order-", string.Empty));
-        int obj2_num = int.Parse(obj2.name.Replace("Table-", string.Empty));
-        if (obj1_num == obj2_num)
+        GameObject table = coll.gameObject;
+        int orderId = int.Parse(name.Replace("Order-", string.Empty));
+        int tableId = int.Parse(table.name.Replace("Table-", string.Empty));
+        if (orderId == tableId)
         {
-            obj1.GetComponent<Image>().enabled = false;
-            obj1.transform.GetChild(0).GetComponent<Image>().enabled = false;
-            obj1.transform.GetChild(1).GetComponent<Text>().enabled = false;
-            TableManager.Instance.servedTable = obj2;
+            GetComponent<Image>().enabled = false;
+            transform.GetChild(0).GetComponent<Image>().enabled = false;
+            transform.GetChild(1).GetComponent<Text>().enabled = false;
+            TableManager.Instance.servedTable = table;
             TableManager.Instance.CleanTable();
         }
     }
