@@ -27,9 +27,7 @@ public class OrderProcessor : MonoBehaviour
             iTween.ScaleBy(gameObject, iTween.Hash("x", 1.3f, "y", 1.3f, "oncomplete", "OrderCompleted", "oncompletetarget", gameObject));
         }
         else {
-            var temp = transform.GetChild(0).GetComponent<Image>().fillAmount;
-            temp -= (0.1f / (transform.childCount - 1));
-            transform.GetChild(0).GetComponent<Image>().fillAmount = temp;
+            transform.GetChild(0).GetComponent<Image>().fillAmount -= 0.1f / (transform.childCount - 1);
             Invoke("StartProcessing", 1f);
         }
     }

@@ -48,17 +48,15 @@ public class TableManager : MonoBehaviour {
     {
         // Sprite ids are saved as comma-separated single digits. For example, "0,2,1" becomes
         // "021", giving tables with sprites 0, 2 and 1. The default "0" gives one table.
-        string speritesIds = PlayerPrefs.GetString("AddedTableSprites", "0");
-        speritesIds = speritesIds.Replace(",", string.Empty);
+        string spriteIds = PlayerPrefs.GetString("AddedTableSprites", "0");
+        spriteIds = spriteIds.Replace(",", string.Empty);
 
         for (int i = 0; i < tableCount; i++)
         {
             lastTableId++;
             // tableCount must not exceed the number of stored digits. Each id must be one digit,
             // because every character is parsed on its own.
-            char c = speritesIds[i];
-            string s = c.ToString();
-            AddTable(int.Parse(s));
+            AddTable(int.Parse(spriteIds[i].ToString()));
         }
     }
 
