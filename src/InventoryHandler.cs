@@ -64,9 +64,9 @@ public class InventoryHandler : MonoBehaviour
                 AddNewInventoryItem(addItemBtn);
             });
 
-            Button IncreasePriceBtn = invenItem.transform.GetChild(6).GetComponent<Button>();
-            IncreasePriceBtn.onClick.AddListener(() => {
-                UIHandler.Instance.UpdatePrice(IncreasePriceBtn);
+            Button increasePriceBtn = invenItem.transform.GetChild(6).GetComponent<Button>();
+            increasePriceBtn.onClick.AddListener(() => {
+                UIHandler.Instance.UpdatePrice(increasePriceBtn);
             });
 
             Button decreasePriceBtn = invenItem.transform.GetChild(7).GetComponent<Button>();

@@ -31,7 +31,7 @@ public class LevelSelection : MonoBehaviour
                 });
                 for (int j = 2; j < 2 + PlayerPrefs.GetInt("Day"+ (i + 1) + "Stars"); j++)
                 {
-                    levelItem.transform.GetChild(j).transform.GetChild(0).gameObject.SetActive(true);
+                    levelItem.transform.GetChild(j).GetChild(0).gameObject.SetActive(true);
                 }
             }
         }

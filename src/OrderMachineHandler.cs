@@ -23,14 +23,14 @@ public class OrderMachineHandler : MonoBehaviour
         {
             if (PlayerPrefs.GetInt("Unlocked-Item-" + (i + 1)) == 1)
             {
-                GameObject MachineItem = Instantiate(machineItem, machineItemsHolder.position, Quaternion.identity);
-                MachineItem.name = "Item-" + (i + 1);
-                MachineItem.GetComponent<Image>().overrideSprite = InventoryHandler.Instance.allItems[i];
-                MachineItem.transform.SetParent(machineItemsHolder);
-                MachineItem.transform.localScale = new Vector3(1, 1, 1);
+                GameObject newMachineItem = Instantiate(machineItem, machineItemsHolder.position, Quaternion.identity);
+                newMachineItem.name = "Item-" + (i + 1);
+                newMachineItem.GetComponent<Image>().overrideSprite = InventoryHandler.Instance.allItems[i];
+                newMachineItem.transform.SetParent(machineItemsHolder);
+                newMachineItem.transform.localScale = new Vector3(1, 1, 1);
                 var itemCount = PlayerPrefs.GetInt("Item-" + (i + 1));
-                MachineItem.transform.GetChild(0).GetComponent<Text>().text = itemCount.ToString();
-                Button machineItemBtn = MachineItem.GetComponent<Button>();
+                newMachineItem.transform.GetChild(0).GetComponent<Text>().text = itemCount.ToString();
+                Button machineItemBtn = newMachineItem.GetComponent<Button>();
                 machineItemBtn.name = "Item-" + (i + 1);
                 machineItemBtn.onClick.AddListener(() =>
                 {

@@ -42,24 +42,24 @@ public class OrderManager : MonoBehaviour
         tableID = _tableID;
         currentLevelItems.Clear();
 
-        int tempItems = 0;
+        int unlockedCount = 0;
 
         for (int i = 0; i < InventoryHandler.Instance.allItems.Length; i++)
         {
             if (PlayerPrefs.GetInt("Unlocked-Item-" + (i + 1)) == 1)
             {
                 currentLevelItems.Add(InventoryHandler.Instance.allItems[i]);
-                tempItems++;
+                unlockedCount++;
             }
         }
 
         // With 6 or more unlocked items the minimum is 5. Otherwise it is one less than the
         // unlocked count, so 3 unlocked gives a minimum of 2.
-        leastOrderItems = tempItems >= 6 ? 5 : tempItems - 1;
+        leastOrderItems = unlockedCount >= 6 ? 5 : unlockedCount - 1;
 
         // The int overload of Random.Range excludes the max, so 1 is added. With 6 or more unlocked
         // the order is 5 or 6 items. With 3 unlocked it is 2 or 3.
-        orderLimit = Random.Range(leastOrderItems, (tempItems >= 6 ? 6 : tempItems) + 1);
+        orderLimit = Random.Range(leastOrderItems, (unlockedCount >= 6 ? 6 : unlockedCount) + 1);
 
         List<Sprite> tempOrder = new List<Sprite>();
 
@@ -86,7 +86,7 @@ public class OrderManager : MonoBehaviour
 
         for (int i = 0; i < tableOrder[_tableID - 1].Count; i++)
         {
-            GameObject orderObject = Instantiate(orderItem, orderHolder.transform.position, Quaternion.identity) as GameObject;
+            GameObject orderObject = Instantiate(orderItem, orderHolder.transform.position, Quaternion.identity);
             orderObject.name = tableOrder[_tableID - 1][i].name;
             orderObject.GetComponent<Image>().overrideSprite = tableOrder[_tableID - 1][i];
             orderObject.transform.SetParent(orderHolder.transform);
@@ -178,7 +178,7 @@ public class OrderManager : MonoBehaviour
                 CancelInvoke("UpdateOrder");
 
             trans.GetComponent<DragHandler>().enabled = false;
-            trans.transform.GetChild(0).GetComponent<Image>().enabled = true;
+            trans.GetChild(0).GetComponent<Image>().enabled = true;
             trans.GetComponent<OrderProcessor>().ProcessOrder(tableID);
         }
     }
